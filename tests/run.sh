@@ -25,9 +25,7 @@ hello
 two words
 a\"b
 C:\\dir\\"
-
-fresh .
-out=$(PATH=$root/stubs:$PATH run "$d/Launcher.exe")
+# That start found no jar on disk, so it wrote out the embedded one.
 check unpack_embedded_jar "$(sed -n 2p <<< "$out"; ls "$d")" "$jar
 $jar
 Launcher.exe"
